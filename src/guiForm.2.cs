@@ -571,9 +571,9 @@ namespace XSOC_Gui
                 {
                     // Bit 0 is always set before the byte is written, whatever the user typed.
                     itcData |= 1; // Always insert on lsb bit
-                    debmonWriteByte(ITCAddr, itcData);
+                    debmonWriteByte((ushort)(ITCAddr + 2), itcData);
                 }
-                readITC = debmonReadByte(ITCAddr);
+                readITC = debmonReadByte((ushort)(ITCAddr + 2));
                 ITCEnableTextBox.Text = readITC.ToString("X02");
             }
         }
@@ -851,6 +851,519 @@ namespace XSOC_Gui
                 }
             }
         }
+        #endregion
+
+        #region Debug Monitor
+
+        /// <summary>
+        /// The board's debug monitor is reached through serialPort1. A closed port throws
+        /// InvalidOperationException, an answer that does not come within ReadTimeout throws
+        /// TimeoutException.
+        /// </summary>
+        private byte debmonReadByte(ushort addr)
+        {
+            debmonRead(ref readByteSet, 'b', addr);
+            return receivedByte;
+        }
+
+        private ushort debmonReadWord(ushort addr)
+        {
+            debmonRead(ref readWordSet, 'w', addr);
+            return receivedWord;
+        }
+
+        private void debmonWriteByte(ushort addr, byte data)
+        {
+            serialPort1.Write(new byte[] { (byte)'B', (byte)(addr >> 8), (byte)addr, data }, 0, 4);
+        }
+
+        private void debmonWriteWord(ushort addr, ushort data)
+        {
+            serialPort1.Write(new byte[] { (byte)'W', (byte)(addr >> 8), (byte)addr, (byte)(data >> 8), (byte)data }, 0, 5);
+        }
+
+        /// <summary>
+        /// Sets the read flag, sends the command and waits until backgroundWorker1 has stored the
+        /// answer and cleared the flag.
+        /// </summary>
+        private void debmonRead(ref bool readSet, char command, ushort addr)
+        {
+            Stopwatch waited = Stopwatch.StartNew();
+            readSet = serialPort1.IsOpen;
+            serialPort1.Write(new byte[] { (byte)command, (byte)(addr >> 8), (byte)addr }, 0, 3);
+            while (readSet)
+            {
+                if (waited.ElapsedMilliseconds > serialPort1.ReadTimeout)
+                {
+                    readSet = false;
+                    throw new TimeoutException();
+                }
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+
+        /// <summary>
+        /// Runs a board action, turning a closed port or a time-out into the usual messages.
+        /// Returns false when the action failed.
+        /// </summary>
+        private bool debmonTry(Action action)
+        {
+            try
+            {
+                action();
+                return true;
+            }
+            catch (System.InvalidOperationException) { MessageBox.Show("Debug serial port is not open\r\nChoose a port!", "Serial Port Error", MessageBoxButtons.OK, MessageBoxIcon.Error); }
+            catch { MessageBox.Show("Serial Port timed out\r\nCheck Port settings", "Serial Port Error", MessageBoxButtons.OK, MessageBoxIcon.Error); }
+            return false;
+        }
+
+        /// <summary>
+        /// The port's reader while it is open: answers to a read go to receivedByte or receivedWord,
+        /// every other byte is reported to the UI thread.
+        /// </summary>
+        private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
+        {
+            while (!backgroundWorker1.CancellationPending)
+            {
+                if (!serialPort1.IsOpen || serialPort1.BytesToRead < (readWordSet ? 2 : 1))
+                    System.Threading.Thread.Sleep(1);
+                else if (readWordSet)
+                {
+                    receivedWord = (ushort)(serialPort1.ReadByte() << 8 | serialPort1.ReadByte());
+                    readWordSet = false;
+                }
+                else if (readByteSet)
+                {
+                    receivedByte = (byte)serialPort1.ReadByte();
+                    readByteSet = false;
+                }
+                else backgroundWorker1.ReportProgress(0, (byte)serialPort1.ReadByte());
+            }
+        }
+
+        /// <summary>
+        /// 0x00 while the program runs means the board has stopped; anything else is program output.
+        /// </summary>
+        private void backgroundWorker1_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        {
+            byte received = (byte)e.UserState;
+            if (programRunning && received == 0)
+            {
+                setProgramRunning(false);
+                debmonTry(showStop);
+            }
+            else terminalTextBox.AppendText(((char)received).ToString());
+        }
+
+        private void portsToolStripComboBox_DropDown(object sender, EventArgs e)
+        {
+            portsToolStripComboBox.Items.Clear();
+            portsToolStripComboBox.Items.AddRange(SerialPort.GetPortNames());
+        }
+
+        private void portsToolStripComboBox_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                serialPort1.Close();
+                serialPort1.PortName = portsToolStripComboBox.Text;
+                serialPort1.Open();
+                if (!backgroundWorker1.IsBusy) backgroundWorker1.RunWorkerAsync();
+                processToolStripStatusLabel.Text = serialPort1.PortName + " open";
+            }
+            catch (Exception ex) { MessageBox.Show(ex.Message, "Serial Port Error", MessageBoxButtons.OK, MessageBoxIcon.Error); }
+        }
+
+        /// <summary>
+        /// Fills memoryTextBox with 16 lines of 16 bytes from baseAddr, as words or bytes.
+        /// </summary>
+        private void readMemoryValues()
+        {
+            string buf = string.Empty;
+            int step = wordRadioButton.Checked ? 2 : 1;
+            if (debmonTry(() =>
+            {
+                for (int line = 0; line < 16; line++)
+                {
+                    ushort addr = (ushort)(baseAddr + line * 16);
+                    buf += addr.ToString("X04") + ":";
+                    for (int i = 0; i < 16; i += step)
+                        buf += " " + (step == 2 ? debmonReadWord((ushort)(addr + i)).ToString("X04") : debmonReadByte((ushort)(addr + i)).ToString("X02"));
+                    if (line < 15) buf += "\n";
+                }
+            }))
+                memoryTextBox.Text = buf;
+        }
+
+        /// <summary>
+        /// Shows editorTextBox over the clicked value, with memoryIndex and startPosition set for
+        /// editorTextBox_KeyPress.
+        /// </summary>
+        private void memoryTextBox_MouseClick(object sender, MouseEventArgs e)
+        {
+            int width = wordRadioButton.Checked ? 5 : 3;
+            int index = memoryTextBox.GetCharIndexFromPosition(e.Location);
+            int line = memoryTextBox.GetLineFromCharIndex(index);
+            int lineStart = memoryTextBox.GetFirstCharIndexFromLine(line);
+            int column = (index - lineStart - 6) / width;
+            if (index - lineStart < 6 || lineStart + 6 + column * width + width - 1 > memoryTextBox.Text.Length || column >= 16 / (width / 2)) return;
+            memoryIndex = (ushort)(line * 16 + column * (width / 2));
+            startPosition = lineStart + 6 + column * width;
+            editorTextBox.Text = memoryTextBox.Text.Substring(startPosition, width - 1);
+            editorTextBox.Location = memoryTextBox.GetPositionFromCharIndex(startPosition);
+            editorTextBox.Visible = true;
+            editorTextBox.BringToFront();
+            editorTextBox.Focus();
+            editorTextBox.SelectAll();
+        }
+
+        #endregion
+
+        #region Source Files
+
+        /// <summary>
+        /// Compile and Download need a saved source; a save or open enables Compile, a successful
+        /// compile Download.
+        /// </summary>
+        private void allowFunctionsInToolStripForNotSaved()
+        {
+            compileToolStripMenuItem.Enabled = compileToolStripButton.Enabled = alreadySaved;
+            downloadToolStripMenuItem.Enabled = downloadToolStripButton.Enabled = false;
+        }
+
+        /// <summary>
+        /// Asks to save a changed source. Returns false when the user cancels or the save did not
+        /// happen.
+        /// </summary>
+        private bool askSaveChanges()
+        {
+            if (!sourceTextChanged) return true;
+            switch (MessageBox.Show("The source has changed.\r\n\r\nSave it first?", PROGRAM_NAME, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
+            {
+                case DialogResult.Yes:
+                    saveToolStripMenuItem_Click(this, EventArgs.Empty);
+                    return !sourceTextChanged;
+                case DialogResult.No:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// Makes the given path the source's file: names, title and the functions that need it.
+        /// </summary>
+        private void setSourceFile(string path)
+        {
+            fullFileName = path;
+            fileName = Path.GetFileNameWithoutExtension(path);
+            asmOpened = Path.GetExtension(path).ToLower() == ".s";
+            alreadySaved = true;
+            sourceTextChanged = false;
+            this.Text = PROGRAM_NAME + " - " + Path.GetFileName(path);
+            allowFunctionsInToolStripForNotSaved();
+        }
+
+        private void openSourceFile(string path)
+        {
+            sourceRichTextBox.Text = File.ReadAllText(path);
+            setSourceFile(path);
+        }
+
+        private void saveSourceFile(string path)
+        {
+            File.WriteAllText(path, sourceRichTextBox.Text);
+            setSourceFile(path);
+        }
+
+        private void newToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (!askSaveChanges()) return;
+            sourceRichTextBox.Clear();
+            fullFileName = fileName = "";
+            alreadySaved = sourceTextChanged = false;
+            this.Text = PROGRAM_NAME;
+            allowFunctionsInToolStripForNotSaved();
+        }
+
+        private void openToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (askSaveChanges() && openFileDialog1.ShowDialog() == DialogResult.OK)
+                openSourceFile(openFileDialog1.FileName);
+        }
+
+        private void saveToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (alreadySaved) saveSourceFile(fullFileName);
+            else saveAsToolStripMenuItem_Click(sender, e);
+        }
+
+        private void saveAsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (saveFileDialog1.ShowDialog() == DialogResult.OK)
+                saveSourceFile(saveFileDialog1.FileName);
+        }
+
+        private void exitToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        /// <summary>
+        /// Stops the port and its reader before the form is disposed.
+        /// </summary>
+        private void guiForm_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (!askSaveChanges())
+            {
+                e.Cancel = true;
+                return;
+            }
+            backgroundWorker1.CancelAsync();
+            serialPort1.Close();
+        }
+
+        private void sourceRichTextBox_TextChanged(object sender, EventArgs e)
+        {
+            sourceTextChanged = true;
+        }
+
+        private void sourceRichTextBox_SelectionChanged(object sender, EventArgs e)
+        {
+            int line = sourceRichTextBox.GetLineFromCharIndex(sourceRichTextBox.SelectionStart);
+            LineNumToolStripLabel.Text = (line + 1).ToString();
+            ColumnNumToolStripLabel.Text = (sourceRichTextBox.SelectionStart - sourceRichTextBox.GetFirstCharIndexFromLine(line) + 1).ToString();
+        }
+
+        private void undoToolStripMenuItem_Click(object sender, EventArgs e) { sourceRichTextBox.Undo(); }
+        private void redoToolStripMenuItem_Click(object sender, EventArgs e) { sourceRichTextBox.Redo(); }
+        private void cutToolStripMenuItem_Click(object sender, EventArgs e) { sourceRichTextBox.Cut(); }
+        private void copyToolStripMenuItem_Click(object sender, EventArgs e) { sourceRichTextBox.Copy(); }
+        private void pasteToolStripMenuItem_Click(object sender, EventArgs e) { sourceRichTextBox.Paste(); }
+        private void selectAllToolStripMenuItem_Click(object sender, EventArgs e) { sourceRichTextBox.SelectAll(); }
+
+        private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            MessageBox.Show(PROGRAM_NAME, "About", MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
+        #endregion
+
+        #region Build
+
+        /// <summary>
+        /// Compiles a .c source to NAME.s, assembles it with the start-up and library sources to
+        /// NAME.lst and NAME.hex, and shows the listing.
+        /// </summary>
+        private void compileToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (sourceTextChanged) saveToolStripMenuItem_Click(sender, e);
+            string dir = Path.GetDirectoryName(fullFileName);
+            if ((asmOpened || runTool(compilerProcess, "-S " + fileName + ".c", dir)) &&
+                runTool(assemblerProcess, "-o " + fileName + " " + CRT3 + fileName + ".s " + LIBXR16, dir))
+            {
+                lstRichTextBox.Text = File.ReadAllText(Path.Combine(dir, fileName + ".lst"));
+                projectSourcesTabControl.SelectedTab = LSTTabPage;
+                breakPointSet = steppedOnBreakPoint = false;
+                breakPointLine = actualLine = -2;
+                processToolStripStatusLabel.Text = "Compile succeeded";
+                downloadToolStripMenuItem.Enabled = downloadToolStripButton.Enabled = true;
+            }
+            else processToolStripStatusLabel.Text = "Compile failed";
+        }
+
+        /// <summary>
+        /// Runs one tool of the tool chain in dir; a non-zero exit shows the tool's error text.
+        /// </summary>
+        private bool runTool(Process tool, string arguments, string dir)
+        {
+            tool.StartInfo.Arguments = arguments;
+            tool.StartInfo.WorkingDirectory = dir;
+            tool.Start();
+            string output = tool.StandardOutput.ReadToEnd();
+            string errors = tool.StandardError.ReadToEnd();
+            tool.WaitForExit();
+            if (tool.ExitCode == 0) return true;
+            MessageBox.Show(errors + output, "Compile Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            return false;
+        }
+
+        /// <summary>
+        /// Writes NAME.hex to the board from address 0, one word a line, then resets the program.
+        /// </summary>
+        private void downloadToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            string[] words = File.ReadAllLines(Path.Combine(Path.GetDirectoryName(fullFileName), fileName + ".hex"));
+            processToolStripStatusLabel.Text = "Downloading " + fileName + ".hex";
+            processToolStripProgressBar.Maximum = words.Length;
+            if (debmonTry(() =>
+            {
+                for (int i = 0; i < words.Length; i++)
+                {
+                    debmonWriteWord((ushort)(2 * i), ushort.Parse(words[i], NumberStyles.HexNumber));
+                    processToolStripProgressBar.Value = i + 1;
+                }
+                resetProgram();
+            }))
+                processToolStripStatusLabel.Text = "Downloaded " + words.Length + " words";
+        }
+
+        #endregion
+
+        #region Debug
+
+        /// <summary>
+        /// Shows a stop: reads r1 to r15 from SAVE_REG_ADDR and colours the listing line of the
+        /// program counter (r14), giving the line it left its old colours back.
+        /// </summary>
+        private void showStop()
+        {
+            for (int j = 0; j < regs.Length; j++)
+            {
+                regValues[j] = debmonReadWord((ushort)(SAVE_REG_ADDR + 2 * j));
+                regs[j].RegValue = regValues[j];
+            }
+            string pc = regValues[13].ToString("X04");
+            lstRichTextBox.Enabled = false;
+            if (actualLine >= 0)
+            {
+                if (breakPointSet && actualLine == breakPointLine) colourLstLine(actualLine, Color.DarkRed, Color.White);
+                else colourLstLine(actualLine, lstRichTextBox.BackColor, lstRichTextBox.ForeColor);
+            }
+            actualLine = Array.FindIndex(lstRichTextBox.Lines, l => l.StartsWith(pc + " "));
+            steppedOnBreakPoint = breakPointSet && actualLine == breakPointLine;
+            if (actualLine >= 0)
+            {
+                findIndex = lstRichTextBox.GetFirstCharIndexFromLine(actualLine);
+                colourLstLine(actualLine, steppedOnBreakPoint ? Color.DarkOrange : Color.Yellow, steppedOnBreakPoint ? Color.White : lstRichTextBox.ForeColor);
+                lstRichTextBox.Select(findIndex, 0);
+                lstRichTextBox.ScrollToCaret();
+            }
+            lstRichTextBox.Enabled = true;
+            processToolStripStatusLabel.Text = "Stopped at " + pc;
+        }
+
+        private void colourLstLine(int line, Color back, Color fore)
+        {
+            lstRichTextBox.Select(lstRichTextBox.GetFirstCharIndexFromLine(line), lstRichTextBox.Lines[line].Length);
+            lstRichTextBox.SelectionBackColor = back;
+            lstRichTextBox.SelectionColor = fore;
+            lstRichTextBox.DeselectAll();
+        }
+
+        /// <summary>
+        /// While the program runs, the groups that talk to the board are disabled.
+        /// </summary>
+        private void setProgramRunning(bool running)
+        {
+            programRunning = running;
+            registersGroupBox.Enabled = ioDevicesGroupBox.Enabled = memoryGroupBox.Enabled = !running;
+            if (running) processToolStripStatusLabel.Text = "Program running";
+        }
+
+        private void stepProgram()
+        {
+            serialPort1.Write("s");
+            showStop();
+        }
+
+        private void resetProgram()
+        {
+            serialPort1.Write("r");
+            showStop();
+        }
+
+        private void stepToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (!programRunning) debmonTry(stepProgram);
+        }
+
+        private void resetToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (!programRunning) debmonTry(resetProgram);
+        }
+
+        /// <summary>
+        /// Arms the breakpoint (0xFFFF for none), steps off the breakpoint line first and lets the
+        /// program go.
+        /// </summary>
+        private void runToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (!programRunning) debmonTry(() =>
+            {
+                debmonWriteWord(BP_LOGIC_BASE_ADDR, breakPointSet ? breakPointAddress : (ushort)0xFFFF);
+                if (steppedOnBreakPoint) serialPort1.Write("s");
+                setProgramRunning(true);
+                serialPort1.Write("g");
+            });
+        }
+
+        private void breakToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (programRunning) debmonTry(() => serialPort1.Write(new byte[] { 0x03 }, 0, 1));
+        }
+
+        private void autoStepToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            autoStepRunning = !autoStepRunning && !programRunning;
+            autoStepTimer.Enabled = autoStepRunning;
+        }
+
+        /// <summary>
+        /// Each tick steps once; auto step ends on the breakpoint line or when the board fails.
+        /// </summary>
+        private void autoStepTimer_Tick(object sender, EventArgs e)
+        {
+            autoStepTimer.Stop();
+            autoStepRunning = autoStepRunning && debmonTry(stepProgram) && !steppedOnBreakPoint;
+            autoStepTimer.Enabled = autoStepRunning;
+        }
+
+        private void radixToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            foreach (Register reg in regs)
+                reg.RegRadix = ((ToolStripItem)sender).Text;
+        }
+
+        /// <summary>
+        /// Enter writes the register's value to its word at SAVE_REG_ADDR.
+        /// </summary>
+        private void rTextBox_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            if (e.KeyChar != '\r') return;
+            int j = Array.FindIndex(regs, r => r.RegTextBox == sender);
+            if (!regs[j].TryParseRegTextBox())
+                processToolStripStatusLabel.Text = "R" + (j + 1) + ": not a number, " + regs[j].RegTextBox.Text + " written";
+            regValues[j] = regs[j].RegValue;
+            debmonTry(() => debmonWriteWord((ushort)(SAVE_REG_ADDR + 2 * j), regValues[j]));
+        }
+
+        /// <summary>
+        /// While the program runs, typed keys go to the board; what it sends back is shown.
+        /// </summary>
+        private void terminalTextBox_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            e.Handled = true;
+            if (programRunning) debmonTry(() => serialPort1.Write(e.KeyChar.ToString()));
+        }
+
+        #endregion
+
+        #region Settings
+
+        private void iOAddressesToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (ioAddrForm == null) ioAddrForm = new IOAddressesForm(homeDirectory + "\\xsoc.dat");
+            if (ioAddrForm.ShowDialog(this) == DialogResult.OK) setIOGroupBoxValues();
+        }
+
+        private void userIONamesToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (userIONamesForm == null) userIONamesForm = new UserIONamesForm(homeDirectory + "\\xsoc.dat");
+            if (userIONamesForm.ShowDialog(this) == DialogResult.OK) setIOGroupBoxValues();
+        }
+
         #endregion
     }
 }
