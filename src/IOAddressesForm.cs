@@ -41,6 +41,7 @@ namespace XSOC_Gui
             Text = "I/O Addresses";
             ClientSize = new System.Drawing.Size(175, 290);
             FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = MinimizeBox = ShowInTaskbar = false;
         }
 

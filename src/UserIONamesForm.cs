@@ -53,6 +53,7 @@ namespace XSOC_Gui
             Text = "User I/O Names";
             ClientSize = new System.Drawing.Size(880, 295);
             FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = MinimizeBox = ShowInTaskbar = false;
         }
 

@@ -397,7 +397,7 @@ namespace XSOC_Gui
             tableLayoutPanel2.Controls.Add(ioDevicesGroupBox, 0, 1);
             terminalTextBox.Multiline = true;
             foreach (Control box in new Control[] { projFilesGroupBox, terminalGroupBox, memoryGroupBox, registersGroupBox, ioDevicesGroupBox,
-                projectSourcesTabControl, sourceRichTextBox, lstRichTextBox, terminalTextBox, registersPanel, ioDevicesTabControl, panel3, memoryTextBox })
+                projectSourcesTabControl, sourceRichTextBox, lstRichTextBox, panel2, terminalTextBox, registersPanel, ioDevicesTabControl, panel3, memoryTextBox })
                 box.Dock = DockStyle.Fill;
             //
             // projFilesGroupBox
@@ -421,7 +421,8 @@ namespace XSOC_Gui
             // terminalGroupBox
             //
             terminalGroupBox.Text = "Terminal";
-            terminalGroupBox.Controls.Add(terminalTextBox);
+            terminalGroupBox.Controls.Add(panel2);
+            panel2.Controls.Add(terminalTextBox);
             terminalTextBox.ScrollBars = ScrollBars.Vertical;
             terminalTextBox.KeyPress += new KeyPressEventHandler(terminalTextBox_KeyPress);
             //
@@ -464,13 +465,12 @@ namespace XSOC_Gui
             place(SegmentTabPage, label37, 6, 9, 90, 20, "Address");
             place(SegmentTabPage, SegmentAddrTextBox, 100, 6, 40, 20);
             place(SegmentTabPage, SegmentAnodeCheckBox, 160, 6, 110, 20, "Anode mode").CheckedChanged += new EventHandler(SegmentAnodeCheckBox_CheckedChanged);
-            place(SegmentTabPage, panel2, 0, 30, 290, 56);
             TextBox[] anodeBoxes = { SegmentAnode0TextBox, SegmentAnode1TextBox, SegmentAnode2TextBox, SegmentAnode3TextBox };
             Label[] anodeLabels = { label65, label66, label67, label68 };
             for (int j = 0; j < anodeBoxes.Length; j++)
             {
-                place(panel2, anodeLabels[j], 6 + j * 70, 5, 64, 20, "Anode " + j);
-                place(panel2, anodeBoxes[j], 6 + j * 70, 28, 25, 20).ReadOnly = true;
+                place(SegmentTabPage, anodeLabels[j], 6 + j * 70, 35, 64, 20, "Anode " + j);
+                place(SegmentTabPage, anodeBoxes[j], 6 + j * 70, 58, 25, 20).ReadOnly = true;
                 anodeBoxes[j].KeyPress += new KeyPressEventHandler(SegmentAnodeTextBox_KeyPress);
             }
             place(SegmentTabPage, label38, 6, 95, 90, 20, "Hex data");
