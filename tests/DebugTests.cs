@@ -31,17 +31,34 @@ namespace XSOC_Gui.Tests
             Assert.Equal("Stopped at 0002", Status);
         }
 
-        [Fact]
-        public void RunStopsOnTheBreakpointLine()
+        /// <summary>Double-clicks the listing line of the address, as a user sets the breakpoint.</summary>
+        private int SetBreakpoint(string address)
         {
-            int line = System.Array.FindIndex(Listing, l => l.StartsWith("0008 "));
+            int line = System.Array.FindIndex(Listing, l => l.StartsWith(address + " "));
             Point at = lst.GetPositionFromCharIndex(lst.GetFirstCharIndexFromLine(line) + 1);
             typeof(Control).GetMethod("OnMouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(lst, new object[] { new MouseEventArgs(MouseButtons.Left, 2, at.X + 1, at.Y + 2, 0) });
-            Assert.Equal((true, (ushort)8), (Get<bool>("breakPointSet"), Get<ushort>("breakPointAddress")));
+            Assert.True(Get<bool>("breakPointSet"));
+            return line;
+        }
+
+        [Fact]
+        public void RunStopsOnTheBreakpointLine()
+        {
+            int line = SetBreakpoint("0008");
+            Assert.Equal((ushort)8, Get<ushort>("breakPointAddress"));
             Click("runToolStripButton");
             Assert.True(StopsRunning());
             Assert.Equal((line, true, "0008"), (Get<int>("actualLine"), Get<bool>("steppedOnBreakPoint"), Get<TextBox>("rTextBox14").Text));
+        }
+
+        [Fact]
+        public void AutoStepStopsByItselfOnTheBreakpointLine()
+        {
+            int line = SetBreakpoint("0004");
+            Click("autoStepToolStripButton");
+            Pump(() => !Get<bool>("autoStepRunning"));
+            Assert.Equal((line, "0004"), (Get<int>("actualLine"), Get<TextBox>("rTextBox14").Text));
         }
 
         [Fact]

@@ -50,5 +50,28 @@ namespace XSOC_Gui.Tests
             Assert.Equal(("", "", false), (Source, Get<string>("fullFileName"), CompileEnabled));
             Assert.Equal("int x;\n", File.ReadAllText(c));
         }
+
+        [Fact]
+        public void EditMenuActsOnTheSource()
+        {
+            RichTextBox source = Get<RichTextBox>("sourceRichTextBox");
+            source.Text = "int x;";
+            Click("selectAllToolStripMenuItem");
+            Click("cutToolStripButton");
+            Assert.Equal("", Source);
+            Click("pasteToolStripMenuItem");
+            Click("pasteToolStripButton");
+            Assert.StartsWith("int x;int x;", Source);
+        }
+
+        [Fact]
+        public void ClosingAChangedSourceAsksAndCancelKeepsTheWindow()
+        {
+            Get<RichTextBox>("sourceRichTextBox").AppendText("int y;\n");
+            Answer(DialogResult.Cancel);
+            Click("exitToolStripMenuItem");
+            Assert.StartsWith("The source has changed.", LastMessage);
+            Assert.True(form.Visible);
+        }
     }
 }
