@@ -23,26 +23,35 @@ namespace XSOC_Gui
             for (int i = 0; i < addrTextBoxes.Length; i++)
             {
                 Controls.Add(new Label { Text = DEVICE_NAMES[i], Left = 12, Top = 15 + i * 26, Width = 80 });
-                addrTextBoxes[i] = new TextBox { Name = "addrTextBox" + i, Left = 100, Top = 12 + i * 26, Width = 50, MaxLength = 4 };
+                addrTextBoxes[i] = new TextBox { Left = 100, Top = 12 + i * 26, Width = 50, MaxLength = 4 };
                 addrTextBoxes[i].Text = readBinary.ReadUInt16().ToString("X04");
                 Controls.Add(addrTextBoxes[i]);
             }
             readBinary.Close();
-            okButton.SetBounds(12, 252, 65, 25);
-            okButton.Text = "OK";
             okButton.Click += new EventHandler(okButton_Click);
-            cancelButton.SetBounds(90, 252, 65, 25);
+            setDialogFrame(this, "I/O Addresses", okButton, cancelButton, 175, 290);
+        }
+
+        /// <summary>
+        /// Gives a settings dialog its OK and Cancel buttons under the fields, and its fixed frame.
+        /// UserIONamesForm uses it too.
+        /// </summary>
+        internal static void setDialogFrame(Form dialog, string text, Button okButton, Button cancelButton, int width, int height)
+        {
+            okButton.SetBounds(12, height - 35, 65, 25);
+            okButton.Text = "OK";
+            cancelButton.SetBounds(90, height - 35, 65, 25);
             cancelButton.Text = "Cancel";
             cancelButton.DialogResult = DialogResult.Cancel;
-            Controls.Add(okButton);
-            Controls.Add(cancelButton);
-            AcceptButton = okButton;
-            CancelButton = cancelButton;
-            Text = "I/O Addresses";
-            ClientSize = new System.Drawing.Size(175, 290);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
+            dialog.Controls.Add(okButton);
+            dialog.Controls.Add(cancelButton);
+            dialog.AcceptButton = okButton;
+            dialog.CancelButton = cancelButton;
+            dialog.Text = text;
+            dialog.ClientSize = new System.Drawing.Size(width, height);
+            dialog.FormBorderStyle = FormBorderStyle.FixedDialog;
+            dialog.StartPosition = FormStartPosition.CenterParent;
+            dialog.MaximizeBox = dialog.MinimizeBox = dialog.ShowInTaskbar = false;
         }
 
         /// <summary>

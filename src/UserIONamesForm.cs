@@ -40,21 +40,8 @@ namespace XSOC_Gui
                 }
             }
             readBinary.Close();
-            okButton.SetBounds(12, 260, 65, 25);
-            okButton.Text = "OK";
             okButton.Click += new EventHandler(okButton_Click);
-            cancelButton.SetBounds(90, 260, 65, 25);
-            cancelButton.Text = "Cancel";
-            cancelButton.DialogResult = DialogResult.Cancel;
-            Controls.Add(okButton);
-            Controls.Add(cancelButton);
-            AcceptButton = okButton;
-            CancelButton = cancelButton;
-            Text = "User I/O Names";
-            ClientSize = new System.Drawing.Size(880, 295);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
+            IOAddressesForm.setDialogFrame(this, "User I/O Names", okButton, cancelButton, 880, 295);
         }
 
         /// <summary>
