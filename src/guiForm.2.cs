@@ -665,9 +665,8 @@ namespace XSOC_Gui
             {
 
                 lineStart = lstRichTextBox.GetFirstCharIndexFromLine(breakPointLine);
-                // If the line has no trailing newline, IndexOf returns -1 and the select length
-                // turns negative.
                 lineLength = lstRichTextBox.Text.IndexOf("\n", lineStart);
+                if (lineLength < 0) lineLength = lstRichTextBox.Text.Length;
                 lstRichTextBox.Select(lineStart, lineLength - lineStart);
                 // The old breakpoint line is restored first: plain colours, or yellow if it is the
                 // current line, so only one line keeps breakpoint colouring.
@@ -686,6 +685,7 @@ namespace XSOC_Gui
 
             lineStart = lstRichTextBox.GetFirstCharIndexFromLine(line);
             lineLength = lstRichTextBox.Text.IndexOf("\n", lineStart);
+            if (lineLength < 0) lineLength = lstRichTextBox.Text.Length;
             lstRichTextBox.Select(lineStart, lineLength - lineStart);
 
             // At least six characters are needed so the four address digits are followed by more
