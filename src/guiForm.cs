@@ -349,7 +349,6 @@ namespace XSOC_Gui
         private void updateIOTabValues(int tabIndex)
         {
             ushort useOffset;
-            Boolean b;
             try
             {
                 switch (tabIndex) {
@@ -377,87 +376,71 @@ namespace XSOC_Gui
                         ITCStatusTextBox.Text = debmonReadByte((ushort)(ITCAddr + 3)).ToString("X02");
                         break;
                     case 4:
-                          b = (sizeWordArray[0, 0]);
-                          if (b) UserIO1_Reg1TextBox.Text = debmonReadWord(UserIO1_Addr).ToString("X04");
+                          if (sizeWordArray[0, 0]) UserIO1_Reg1TextBox.Text = debmonReadWord(UserIO1_Addr).ToString("X04");
                           else UserIO1_Reg1TextBox.Text = debmonReadByte(UserIO1_Addr).ToString("X02");
 
                           // Register addresses wrap at 16 bits because of the ushort cast.
                           useOffset=(ushort)(userIO1_Addr + userIOAddressOffsetValues[0,0]);
-                          b = (sizeWordArray[0, 1]);
-                          if (b)  UserIO1_Reg2TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                          if (sizeWordArray[0, 1]) UserIO1_Reg2TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                           else UserIO1_Reg2TextBox.Text = debmonReadByte(useOffset).ToString("X02");
 
                           useOffset = (ushort)(userIO1_Addr + userIOAddressOffsetValues[0, 1]);
-                          b = (sizeWordArray[0, 2]);
-                          if (b) UserIO1_Reg3TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                          if (sizeWordArray[0, 2]) UserIO1_Reg3TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                           else UserIO1_Reg3TextBox.Text = debmonReadByte(useOffset).ToString("X02");
 
                           useOffset = (ushort)(userIO1_Addr + userIOAddressOffsetValues[0, 2]);
-                          b = (sizeWordArray[0, 3]);
-                          if (b) UserIO1_Reg4TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                          if (sizeWordArray[0, 3]) UserIO1_Reg4TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                           else UserIO1_Reg4TextBox.Text = debmonReadByte(useOffset).ToString("X02");
                         break;
 
                     case 5:
-                        b = (sizeWordArray[1, 0]);
-                        if (b) UserIO2_Reg1TextBox.Text = debmonReadWord(UserIO2_Addr).ToString("X04");
+                        if (sizeWordArray[1, 0]) UserIO2_Reg1TextBox.Text = debmonReadWord(UserIO2_Addr).ToString("X04");
                         else UserIO2_Reg1TextBox.Text = debmonReadByte(UserIO2_Addr).ToString("X02");
 
                         useOffset = (ushort)(userIO2_Addr + userIOAddressOffsetValues[1, 0]);
-                        b = (sizeWordArray[1, 1]);
-                        if (b) UserIO2_Reg2TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                        if (sizeWordArray[1, 1]) UserIO2_Reg2TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                         else UserIO2_Reg2TextBox.Text = debmonReadByte(useOffset).ToString("X02");
 
                         useOffset = (ushort)(userIO2_Addr + userIOAddressOffsetValues[1, 1]);
-                        b = (sizeWordArray[1, 2]);
-                        if (b) UserIO2_Reg3TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                        if (sizeWordArray[1, 2]) UserIO2_Reg3TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                         else UserIO2_Reg3TextBox.Text = debmonReadByte(useOffset).ToString("X02");
 
                         useOffset = (ushort)(userIO2_Addr + userIOAddressOffsetValues[1, 2]);
-                        b = (sizeWordArray[1, 3]);
-                        if (b) UserIO2_Reg4TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                        if (sizeWordArray[1, 3]) UserIO2_Reg4TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                         else UserIO2_Reg4TextBox.Text = debmonReadByte(useOffset).ToString("X02");
                         break;
 
                     case 6:
-                        b = (sizeWordArray[2, 0]);
-                        if (b) UserIO3_Reg1TextBox.Text = debmonReadWord(UserIO3_Addr).ToString("X04");
+                        if (sizeWordArray[2, 0]) UserIO3_Reg1TextBox.Text = debmonReadWord(UserIO3_Addr).ToString("X04");
                         else UserIO3_Reg1TextBox.Text = debmonReadByte(UserIO3_Addr).ToString("X02");
 
                         useOffset = (ushort)(userIO3_Addr + userIOAddressOffsetValues[2, 0]);
-                        b = (sizeWordArray[2, 1]);
-                        if (b) UserIO3_Reg2TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                        if (sizeWordArray[2, 1]) UserIO3_Reg2TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                         else UserIO3_Reg2TextBox.Text = debmonReadByte(useOffset).ToString("X02");
 
                         useOffset = (ushort)(userIO3_Addr + userIOAddressOffsetValues[2, 1]);
-                        b = (sizeWordArray[2, 2]);
-                        if (b) UserIO3_Reg3TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                        if (sizeWordArray[2, 2]) UserIO3_Reg3TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                         else UserIO3_Reg3TextBox.Text = debmonReadByte(useOffset).ToString("X02");
 
                         useOffset = (ushort)(userIO3_Addr + userIOAddressOffsetValues[2, 2]);
-                        b = (sizeWordArray[2, 3]);
-                        if (b) UserIO3_Reg4TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                        if (sizeWordArray[2, 3]) UserIO3_Reg4TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                         else UserIO3_Reg4TextBox.Text = debmonReadByte(useOffset).ToString("X02");
 
                         break;
                     case 7:
-                        b = (sizeWordArray[3, 0]);
-                        if (b) UserIO4_Reg1TextBox.Text = debmonReadWord(UserIO4_Addr).ToString("X04");
+                        if (sizeWordArray[3, 0]) UserIO4_Reg1TextBox.Text = debmonReadWord(UserIO4_Addr).ToString("X04");
                         else UserIO4_Reg1TextBox.Text = debmonReadByte(UserIO4_Addr).ToString("X02");
                         
                         useOffset = (ushort)(userIO4_Addr + userIOAddressOffsetValues[3, 0]);
-                        b = (sizeWordArray[3, 1]);
-                        if (b) UserIO4_Reg2TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                        if (sizeWordArray[3, 1]) UserIO4_Reg2TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                         else UserIO4_Reg2TextBox.Text = debmonReadByte(useOffset).ToString("X02");
 
                         useOffset = (ushort)(userIO4_Addr + userIOAddressOffsetValues[3, 1]);
-                        b = (sizeWordArray[3, 2]);
-                        if (b) UserIO4_Reg3TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                        if (sizeWordArray[3, 2]) UserIO4_Reg3TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                         else UserIO4_Reg3TextBox.Text = debmonReadByte(useOffset).ToString("X02");
 
                         useOffset = (ushort)(userIO4_Addr + userIOAddressOffsetValues[3, 2]);
-                        b=(sizeWordArray[3, 3]);
-                        if (b) UserIO4_Reg4TextBox.Text = debmonReadWord(useOffset).ToString("X04");
+                        if (sizeWordArray[3, 3]) UserIO4_Reg4TextBox.Text = debmonReadWord(useOffset).ToString("X04");
                         else UserIO4_Reg4TextBox.Text = debmonReadByte(useOffset).ToString("X02");
 
                         break;
