@@ -186,8 +186,8 @@ namespace XSOC_Gui
         /// </summary>
         private void initXsocDatFile()
         {
-            Boolean ShowLEDSegmentsOrSW = true;
-            Boolean ShowUserIOGrounpBox = true;
+            Boolean Rdonly = true;
+            Boolean Wsize = true;
             System.IO.FileStream XSOCData = new System.IO.FileStream(homeDirectory + "\\xsoc.dat", System.IO.FileMode.CreateNew);
             System.IO.BinaryWriter Binarywriter = new BinaryWriter(XSOCData);
             // The field order here must match the read order in setIOGroupBoxValues, or every
@@ -208,8 +208,8 @@ namespace XSOC_Gui
                 for (int regNr = 1; regNr < 5; regNr++)
                 {
                     Binarywriter.Write("Reg" + regNr);
-                    Binarywriter.Write(ShowLEDSegmentsOrSW);
-                    Binarywriter.Write(ShowUserIOGrounpBox);
+                    Binarywriter.Write(Rdonly);
+                    Binarywriter.Write(Wsize);
 
                 }
             }
