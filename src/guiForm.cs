@@ -719,7 +719,7 @@ namespace XSOC_Gui
         {
             ushort addr;
             bool oddStartAddr = false;
-            int j, i, MopBack;
+            int j, i, columnSpacing;
             string linebuf;
             string buf = string.Empty;
 
@@ -740,14 +740,14 @@ namespace XSOC_Gui
                 {
                     // This is the column spacing: five for a four-digit word plus a space, three
                     // for a two-digit byte plus a space.
-                    MopBack = 5;
+                    columnSpacing = 5;
                     editorTextBox.MaxLength = 4;
                     editorTextBox.Size = new Size(40, 20);
                     editorTextBox.Visible = false;
                 }
                 else
                 {
-                    MopBack = 3;
+                    columnSpacing = 3;
                     editorTextBox.Visible = false;
                     editorTextBox.MaxLength = 2;
                     editorTextBox.Size = new Size(25, 20);
@@ -760,7 +760,7 @@ namespace XSOC_Gui
                     //Clean up remove all spaces
                     linebuf = linebuf.Replace(" ", "");
                     //Insert spaces to form columns
-                    for (i = 5; i < linebuf.Length; i += MopBack)
+                    for (i = 5; i < linebuf.Length; i += columnSpacing)
                     {
                         linebuf = linebuf.Insert(i, " ");
                     }
