@@ -227,7 +227,7 @@ namespace XSOC_Gui
             Boolean Rdonly = true;
             Boolean Wsize = true;
             int nextOffset;
-            TextBox[,] LabelRegisters = new TextBox[4, 4];
+            TextBox[,] UserIoTextBoxes = new TextBox[4, 4];
             Label[,] UserIoLabels = new Label[4, 7];
             UserIoLabels[0, 0] = UserIO1_Reg1Label;
             UserIoLabels[0, 1] = UserIO1_Reg2Label;
@@ -258,22 +258,22 @@ namespace XSOC_Gui
             UserIoLabels[3, 5] = userIO4_reg3AddrLabel;
             UserIoLabels[3, 6] = userIO4_reg4AddrLabel;
 
-            LabelRegisters[0, 0] = UserIO1_Reg1TextBox;
-            LabelRegisters[0, 1] = UserIO1_Reg2TextBox;
-            LabelRegisters[0, 2] = UserIO1_Reg3TextBox;
-            LabelRegisters[0, 3] = UserIO1_Reg4TextBox;
-            LabelRegisters[1, 0] = UserIO2_Reg1TextBox;
-            LabelRegisters[1, 1] = UserIO2_Reg2TextBox;
-            LabelRegisters[1, 2] = UserIO2_Reg3TextBox;
-            LabelRegisters[1, 3] = UserIO2_Reg4TextBox;
-            LabelRegisters[2, 0] = UserIO3_Reg1TextBox;
-            LabelRegisters[2, 1] = UserIO3_Reg2TextBox;
-            LabelRegisters[2, 2] = UserIO3_Reg3TextBox;
-            LabelRegisters[2, 3] = UserIO3_Reg4TextBox;
-            LabelRegisters[3, 0] = UserIO4_Reg1TextBox;
-            LabelRegisters[3, 1] = UserIO4_Reg2TextBox;
-            LabelRegisters[3, 2] = UserIO4_Reg3TextBox;
-            LabelRegisters[3, 3] = UserIO4_Reg4TextBox;
+            UserIoTextBoxes[0, 0] = UserIO1_Reg1TextBox;
+            UserIoTextBoxes[0, 1] = UserIO1_Reg2TextBox;
+            UserIoTextBoxes[0, 2] = UserIO1_Reg3TextBox;
+            UserIoTextBoxes[0, 3] = UserIO1_Reg4TextBox;
+            UserIoTextBoxes[1, 0] = UserIO2_Reg1TextBox;
+            UserIoTextBoxes[1, 1] = UserIO2_Reg2TextBox;
+            UserIoTextBoxes[1, 2] = UserIO2_Reg3TextBox;
+            UserIoTextBoxes[1, 3] = UserIO2_Reg4TextBox;
+            UserIoTextBoxes[2, 0] = UserIO3_Reg1TextBox;
+            UserIoTextBoxes[2, 1] = UserIO3_Reg2TextBox;
+            UserIoTextBoxes[2, 2] = UserIO3_Reg3TextBox;
+            UserIoTextBoxes[2, 3] = UserIO3_Reg4TextBox;
+            UserIoTextBoxes[3, 0] = UserIO4_Reg1TextBox;
+            UserIoTextBoxes[3, 1] = UserIO4_Reg2TextBox;
+            UserIoTextBoxes[3, 2] = UserIO4_Reg3TextBox;
+            UserIoTextBoxes[3, 3] = UserIO4_Reg4TextBox;
             //Open/create xsoc.dat file
             if (File.Exists(homeDirectory + "\\xsoc.dat") != true)
             {
@@ -310,9 +310,9 @@ namespace XSOC_Gui
                     sizeWordArray[i, j] = Wsize;
                     // A word register takes four hex digits and a byte register two, so the box
                     // width follows the size.
-                    LabelRegisters[i, j].MaxLength = Wsize ? 4 : 2;
-                    LabelRegisters[i, j].Width = Wsize ? 35 : 22;
-                    LabelRegisters[i, j].ReadOnly = Rdonly;
+                    UserIoTextBoxes[i, j].MaxLength = Wsize ? 4 : 2;
+                    UserIoTextBoxes[i, j].Width = Wsize ? 35 : 22;
+                    UserIoTextBoxes[i, j].ReadOnly = Rdonly;
                     // The first register sits at the group base address, so it only seeds the
                     // running offset and gets no offset label.
                     if (j == 0) nextOffset=(sizeWordArray[i, j] ? 2 : 1);
