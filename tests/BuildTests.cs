@@ -33,7 +33,7 @@ namespace XSOC_Gui.Tests
         {
             Compile("down", "int main()\n{\n    return 1;\n}\n");
             OpenPort();
-            WriteWord(0x0072 + 26, 0x0042);
+            WriteWord(SAVE_REG_ADDR + 26, 0x0042);
             Click("downloadToolStripButton");
             string[] words = File.ReadAllLines(Path.Combine(dir, "down.hex"));
             Assert.Equal(words, Enumerable.Range(0, words.Length).Select(i => ReadWord(2 * i).ToString("X4")));

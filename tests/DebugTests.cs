@@ -81,10 +81,10 @@ namespace XSOC_Gui.Tests
         {
             Click("signedDecimalToolStripMenuItem");
             Enter("rTextBox3", "-2");
-            Assert.Equal(0xFFFE, ReadWord(0x0072 + 4));
+            Assert.Equal(0xFFFE, ReadWord(SAVE_REG_ADDR + 4));
             Enter("rTextBox3", "x");
             Assert.StartsWith("R3: not a number", Status);
-            Assert.Equal(0xFFFE, ReadWord(0x0072 + 4));
+            Assert.Equal(0xFFFE, ReadWord(SAVE_REG_ADDR + 4));
         }
     }
 }

@@ -21,6 +21,7 @@ namespace XSOC_Gui.Tests
     {
         protected const string PORT = "/dev/ttyUSB9";
         private const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        protected static readonly int SAVE_REG_ADDR = (ushort)typeof(guiForm).GetField("SAVE_REG_ADDR", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
         private static readonly string sharedDir = NewDir();
         protected static string LastMessage = "";
         private static readonly Queue<Action<Form>> answers = new Queue<Action<Form>>();
